@@ -1,0 +1,231 @@
+namespace ShellNative {
+	[System.Runtime.InteropServices.ComVisibleAttribute(false)]
+	internal class ShellMemory {
+	
+		[System.Runtime.InteropServices.DllImport("shell32.dll", EntryPoint = "SHGetMalloc")]
+		private static extern int SHGetMalloc(out nint malloc);
+	
+		internal static int charSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(ushort));
+	
+		internal static void Free(nint ptr) {
+			System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
+		}
+		
+		internal static nint Allocate(int size) {
+			nint val;
+			val = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(size);
+			if (val == System.IntPtr.Zero) {
+				throw new System.OutOfMemoryException();
+			}
+			return val;
+		}
+		
+		internal static nint AllocCombinedList(byte[] prefix, nint[] items) {
+			int num;
+			num = charSize;
+			if ((prefix != null)) {
+				num = (num + (prefix.Length - charSize));
+			}
+			nint val;
+			nint itemId;
+			nint pMem;
+			nint pItem;
+			int cbItem;
+			if (((items != null) 
+						&& (items.Length > 0))) {
+				nint[] local = items;
+				for (int i = 0; (i < local.Length); i = (i + 1)) {
+					itemId = local[i];
+					num = (num + ReadUInt16(itemId));
+				}
+			}
+			val = Allocate(num);
+			pMem = val;
+			if ((prefix != null)) {
+				System.Runtime.InteropServices.Marshal.Copy(prefix, 0, pMem, (prefix.Length - charSize));
+				pMem = NativeMethods.OffsetPointer(pMem, (prefix.Length - charSize));
+			}
+			if (((items != null) 
+						&& (items.Length > 0))) {
+				nint[] local = items;
+				for (int i = 0; (i < local.Length); i = (i + 1)) {
+					pItem = local[i];
+					cbItem = ReadUInt16(pItem);
+					NativeMethods.CopyMemory(pMem, pItem, cbItem);
+					pMem = NativeMethods.OffsetPointer(pMem, cbItem);
+				}
+			}
+			System.Runtime.InteropServices.Marshal.WriteInt16(pMem, ((short)(0)));
+			return val;
+		}
+		
+		internal unsafe static nint AllocLengthPrefixedString(byte[] data) {
+			nint num;
+			nint num2;
+			if ((data == null)) {
+				return System.IntPtr.Zero;
+			}
+			num = Allocate(((charSize * 2) 
+							+ data.Length));
+			num2 = num;
+			*((ushort*)(void*)(num2)) = ((ushort)((data.Length 
+							+ charSize)));
+			num2 = (num2 + charSize);
+			System.Runtime.InteropServices.Marshal.Copy(data, 0, num2, data.Length);
+			num2 = (num2 + data.Length);
+			*((short*)(void*)(num2)) = 0;
+			return num;
+		}
+		
+		internal static int CountStrings(nint list) {
+			if ((list == System.IntPtr.Zero)) {
+				return 0;
+			}
+			int count;
+			count = 0;
+			while (!IsEndOfList(list)) {
+				list = NextItem(list);
+				count = (count + 1);
+			}
+			return count;
+		}
+		
+		internal static nint GetLastString(nint list) {
+			nint pNext;
+			if ((list == System.IntPtr.Zero)) {
+				return System.IntPtr.Zero;
+			}
+			pNext = NextItem(list);
+			while (!IsEndOfList(pNext)) {
+				list = pNext;
+				pNext = NextItem(list);
+			}
+			return list;
+		}
+		
+		internal static byte[] CopyMultiStringBytes(nint list) {
+			if ((list == System.IntPtr.Zero)) {
+				return null;
+			}
+			int cbSize;
+			cbSize = GetListByteLength(list);
+			if ((cbSize <= 0)) {
+				return null;
+			}
+			byte[] Buffer;
+			Buffer = new byte[cbSize];
+			System.Runtime.InteropServices.Marshal.Copy(list, Buffer, 0, cbSize);
+			return Buffer;
+		}
+		
+		internal static byte[] CopyLengthPrefixedBytes(nint list) {
+			if ((list == System.IntPtr.Zero)) {
+				return null;
+			}
+			int cbSize;
+			cbSize = ReadUInt16(list);
+			if ((cbSize <= 0)) {
+				return null;
+			}
+			byte[] Buffer;
+			Buffer = new byte[cbSize];
+			System.Runtime.InteropServices.Marshal.Copy(list, Buffer, 0, cbSize);
+			return Buffer;
+		}
+		
+		internal static byte[] CopyStringValueBytes(nint list) {
+			if ((list == System.IntPtr.Zero)) {
+				return null;
+			}
+			if (IsEndOfList(list)) {
+				return null;
+			}
+			int cbSize;
+			cbSize = GetValueLength(list);
+			if ((cbSize <= 0)) {
+				return null;
+			}
+			byte[] Buffer;
+			Buffer = new byte[cbSize];
+			System.Runtime.InteropServices.Marshal.Copy((list + charSize), Buffer, 0, cbSize);
+			return Buffer;
+		}
+		
+		internal static nint ConcatenateStringLists(nint first, nint second) {
+			if ((first == System.IntPtr.Zero)) {
+				if ((second == System.IntPtr.Zero)) {
+					return System.IntPtr.Zero;
+				}
+			}
+			if ((first == System.IntPtr.Zero)) {
+				return DuplicateStringList(second);
+			}
+			if ((second == System.IntPtr.Zero)) {
+				return DuplicateStringList(first);
+			}
+			int cb1;
+			int cb2;
+			nint val;
+			nint pTmp;
+			cb1 = GetListByteLength(first);
+			cb2 = GetListByteLength(second);
+			val = Allocate(((cb1 + cb2) 
+							- charSize));
+			pTmp = val;
+			NativeMethods.CopyMemory(pTmp, first, (cb1 
+							- charSize));
+			pTmp = NativeMethods.OffsetPointer(pTmp, (cb1 
+						- charSize));
+			NativeMethods.CopyMemory(pTmp, second, cb2);
+			pTmp = NativeMethods.OffsetPointer(pTmp, (cb2 - charSize));
+			System.Runtime.InteropServices.Marshal.WriteInt16(pTmp, ((short)(0)));
+			return val;
+		}
+		
+		internal static nint DuplicateStringList(nint list) {
+			if ((list == System.IntPtr.Zero)) {
+				return System.IntPtr.Zero;
+			}
+			nint iidLLPidl;
+			int cb;
+			cb = GetListByteLength(list);
+			iidLLPidl = Allocate(cb);
+			NativeMethods.CopyMemory(iidLLPidl, list, cb);
+			return iidLLPidl;
+		}
+		
+		internal unsafe static bool IsEndOfList(nint item) {
+			return (*((ushort*)(void*)(item)) == 0);
+		}
+		
+		internal static int GetValueLength(nint list) {
+			int cb;
+			cb = ReadUInt16(list);
+			cb = (cb - charSize);
+			return cb;
+		}
+		
+		internal unsafe static int ReadUInt16(nint list) {
+			return *((ushort*)(void*)(list));
+		}
+		
+		internal static nint NextItem(nint list) {
+			return (list + ReadUInt16(list));
+		}
+		
+		internal static int GetListByteLength(nint list) {
+			if ((list == System.IntPtr.Zero)) {
+				return 0;
+			}
+			int size;
+			nint pidl1;
+			size = charSize;
+			pidl1 = list;
+			while (!IsEndOfList(pidl1)) {
+				size = (size + ReadUInt16(pidl1));
+				pidl1 = NextItem(pidl1);
+			}
+			return size;
+		}
+	}
+}
