@@ -412,3 +412,26 @@ namespace ShellNative
         Replace = 2,
     }
 }
+
+namespace ShellNative
+{
+    internal struct BindingRequest
+    {
+    }
+
+    internal struct ValueHandle
+    {
+    }
+
+    internal struct CacheItem
+    {
+    }
+
+    internal struct StreamHandle
+    {
+    }
+
+    internal struct StorageInfo
+    {
+    }
+}

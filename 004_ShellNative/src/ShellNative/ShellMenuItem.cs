@@ -1,0 +1,8 @@
+namespace ShellNative {
+	
+	internal class ShellMenuItem {
+		internal int commandId;
+		
+		internal ShellMenu ownerMenu;
+	}
+}
