@@ -424,11 +424,12 @@ namespace InstallTemplates
 				// anything.
 				if(args.Length != 2)
 					return;
-				// The flag is matched case-insensitively; any flag other than -i writes nothing.
+				// The flag is matched case-insensitively; any flag other than -i removes the templates.
 				bool install=args[0].ToLower()=="-i";
 				baseDir = args[1];
 				if(install)
 				{
+					Install();
 					WriteExternalTools(vSVersion.vs02);
 					WriteExternalTools(vSVersion.vs03);
 					WriteExternalTools(vSVersion.vs05);
@@ -440,6 +441,8 @@ namespace InstallTemplates
 					ToolBoxInfo ti=new ToolBoxInfo();
 					ti.ShowDialog();
 				}			
+				else
+					UnInstall();
 			}
 			catch
 			{
