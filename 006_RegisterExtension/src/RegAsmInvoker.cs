@@ -151,7 +151,7 @@ namespace RegisterExtension
                     noFixup = true;
                 else if (s.StartsWith("types="))
                 {
-                    s = s.Substring(6);
+                    s = arg.Substring(6);
                     string[] types = s.Split(new char[] {';'});
                     foreach (string type in types)
                         typesToRegister.Add(type);
