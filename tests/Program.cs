@@ -10,7 +10,7 @@ namespace Tests
 	/// </summary>
 	static class Program
 	{
-		public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+		public static readonly string Dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
 
 		public static string Run(string exe, params string[] args)
 		{

@@ -74,7 +74,7 @@ namespace LogicNP.EZNamespaceExtensions {
 			foreach (object lPage in pages) {
 				IntPtr lIE = IntPtr.Zero;
 				try {
-					object l = ((IConvertible)lPage).ToType(typeof(IntPtr), null);
+					object l = Convert.ChangeType(lPage, typeof(IntPtr));
 					lIE = (IntPtr)l;
 				}
 				catch {
