@@ -111,6 +111,13 @@ namespace Tests
 			Assert.Equal("-u \"$(TargetPath)\"", Tool("ToolArg4"));
 			Assert.Equal(26, Tool("ToolOpt4"));
 
+			// Installed over the installed templates, the project templates are replaced.
+			File.WriteAllText(Path.Combine(setup, "src", "8.0", "VB", "EZShellExtensionProject", "project.txt"), "new");
+			Assert.True(Run("-i"));
+			Assert.Equal("new", File.ReadAllText(Path.Combine(vb, "VBProjects", "EZShellExtensions", "project.txt")));
+			Assert.False(Directory.Exists(Path.Combine(cs, "CSharpProjects", "EZShellExtensionProject")));
+			Assert.Equal(5, Tool("ToolNumKeys"));
+
 			Assert.False(Run("-u"));
 			Assert.False(Directory.Exists(Path.Combine(cs, "CSharpProjectItems", "EZShellExtensions")));
 			Assert.False(Directory.Exists(Path.Combine(cs, "CSharpProjects", "EZShellExtensions")));

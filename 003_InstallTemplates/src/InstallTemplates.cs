@@ -65,6 +65,7 @@ namespace InstallTemplates
 			RegistryKey lKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\VisualStudio\" + GetVersionString(vsVer));
 			if(lKey == null) return null;
 			string lPath = (string) lKey.GetValue("InstallDir");
+			lKey.Close();
 			// Goes two levels up from InstallDir, where the VC#, VB and VB7 folders are looked
 			// for.
 			lPath += @"..\..\";
@@ -124,6 +125,7 @@ namespace InstallTemplates
 				// Renamed so the project folder has the same name that UninstallCS deletes.
 				if (Directory.Exists(WizBase + @"CSharpProjects\EZShellExtensionProject"))
 				{
+					DeleteDir(WizBase + @"CSharpProjects\EZShellExtensions");
 					Directory.Move(WizBase + @"CSharpProjects\EZShellExtensionProject", WizBase + @"CSharpProjects\EZShellExtensions");
 				}
 			}
@@ -133,6 +135,7 @@ namespace InstallTemplates
 				Copy(baseDir + GetVersionString(ver) + @"\C#", WizBase + @"CSharpProjects", "EZShellExtensionProject", "*", true);
 				if (Directory.Exists(WizBase + @"CSharpProjects\EZShellExtensionProject"))
 				{
+					DeleteDir(WizBase + @"CSharpProjects\EZShellExtensions");
 					Directory.Move(WizBase + @"CSharpProjects\EZShellExtensionProject", WizBase + @"CSharpProjects\EZShellExtensions");
 				}
 			}
@@ -246,6 +249,7 @@ namespace InstallTemplates
 				Copy(baseDir + GetVersionString(ver) + @"\VB", WizBase + @"VBProjects", "EZShellExtensionProject", "*", true);
 				if (Directory.Exists(WizBase + @"VBProjects\EZShellExtensionProject"))
 				{
+					DeleteDir(WizBase + @"VBProjects\EZShellExtensions");
 					Directory.Move(WizBase + @"VBProjects\EZShellExtensionProject", WizBase + @"VBProjects\EZShellExtensions");
 				}
 			}
@@ -255,6 +259,7 @@ namespace InstallTemplates
 				Copy(baseDir + GetVersionString(ver) + @"\VB", WizBase + @"VBProjects", "EZShellExtensionProject", "*", true);
 				if (Directory.Exists(WizBase + @"VBProjects\EZShellExtensionProject"))
 				{
+					DeleteDir(WizBase + @"VBProjects\EZShellExtensions");
 					Directory.Move(WizBase + @"VBProjects\EZShellExtensionProject", WizBase + @"VBProjects\EZShellExtensions");
 				}
 			}
