@@ -13,6 +13,8 @@ namespace Tests
 		{
 			var sheet = new NSEPropertySheet { Caption = "Sheet", Pages = new object[] { new IntPtr(0x1001), new IntPtr(0x1002) } };
 			Assert.True(sheet.Show());
+			sheet.Pages = new object[] { 0x1001, 0x1002L };
+			Assert.True(sheet.Show());
 			sheet.Pages = new object[0];
 			Assert.False(sheet.Show());
 		}

@@ -74,7 +74,7 @@ namespace LogicNP.EZNamespaceExtensions {
 			foreach (object lPage in pages) {
 				IntPtr lIE = IntPtr.Zero;
 				try {
-					object l = Convert.ChangeType(lPage, typeof(IntPtr));
+					object l = lPage is IntPtr ? lPage : new IntPtr(Convert.ToInt64(lPage));
 					lIE = (IntPtr)l;
 				}
 				catch {
