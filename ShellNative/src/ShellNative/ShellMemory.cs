@@ -21,10 +21,10 @@ namespace ShellNative {
 		}
 		
 		internal static nint AllocCombinedList(byte[] prefix, nint[] items) {
-			int num;
-			num = charSize;
+			int size;
+			size = charSize;
 			if ((prefix != null)) {
-				num = (num + (prefix.Length - charSize));
+				size = (size + (prefix.Length - charSize));
 			}
 			nint val;
 			nint itemId;
@@ -33,13 +33,12 @@ namespace ShellNative {
 			int cbItem;
 			if (((items != null) 
 						&& (items.Length > 0))) {
-				nint[] local = items;
-				for (int i = 0; (i < local.Length); i = (i + 1)) {
-					itemId = local[i];
-					num = (num + ReadUInt16(itemId));
+				for (int i = 0; (i < items.Length); i = (i + 1)) {
+					itemId = items[i];
+					size = (size + ReadUInt16(itemId));
 				}
 			}
-			val = Allocate(num);
+			val = Allocate(size);
 			pMem = val;
 			if ((prefix != null)) {
 				System.Runtime.InteropServices.Marshal.Copy(prefix, 0, pMem, (prefix.Length - charSize));
@@ -47,34 +46,33 @@ namespace ShellNative {
 			}
 			if (((items != null) 
 						&& (items.Length > 0))) {
-				nint[] local = items;
-				for (int i = 0; (i < local.Length); i = (i + 1)) {
-					pItem = local[i];
+				for (int i = 0; (i < items.Length); i = (i + 1)) {
+					pItem = items[i];
 					cbItem = ReadUInt16(pItem);
 					NativeMethods.CopyMemory(pMem, pItem, cbItem);
 					pMem = NativeMethods.OffsetPointer(pMem, cbItem);
 				}
 			}
-			System.Runtime.InteropServices.Marshal.WriteInt16(pMem, ((short)(0)));
+			System.Runtime.InteropServices.Marshal.WriteInt16(pMem, 0);
 			return val;
 		}
 		
 		internal unsafe static nint AllocLengthPrefixedString(byte[] data) {
-			nint num;
-			nint num2;
+			nint val;
+			nint pMem;
 			if ((data == null)) {
 				return System.IntPtr.Zero;
 			}
-			num = Allocate(((charSize * 2) 
+			val = Allocate(((charSize * 2) 
 							+ data.Length));
-			num2 = num;
-			*((ushort*)(void*)(num2)) = ((ushort)((data.Length 
+			pMem = val;
+			*((ushort*)(void*)(pMem)) = ((ushort)((data.Length 
 							+ charSize)));
-			num2 = (num2 + charSize);
-			System.Runtime.InteropServices.Marshal.Copy(data, 0, num2, data.Length);
-			num2 = (num2 + data.Length);
-			*((short*)(void*)(num2)) = 0;
-			return num;
+			pMem = (pMem + charSize);
+			System.Runtime.InteropServices.Marshal.Copy(data, 0, pMem, data.Length);
+			pMem = (pMem + data.Length);
+			*((short*)(void*)(pMem)) = 0;
+			return val;
 		}
 		
 		internal static int CountStrings(nint list) {
@@ -178,7 +176,7 @@ namespace ShellNative {
 						- charSize));
 			NativeMethods.CopyMemory(pTmp, second, cb2);
 			pTmp = NativeMethods.OffsetPointer(pTmp, (cb2 - charSize));
-			System.Runtime.InteropServices.Marshal.WriteInt16(pTmp, ((short)(0)));
+			System.Runtime.InteropServices.Marshal.WriteInt16(pTmp, 0);
 			return val;
 		}
 		
@@ -186,12 +184,12 @@ namespace ShellNative {
 			if ((list == System.IntPtr.Zero)) {
 				return System.IntPtr.Zero;
 			}
-			nint iidLLPidl;
+			nint val;
 			int cb;
 			cb = GetListByteLength(list);
-			iidLLPidl = Allocate(cb);
-			NativeMethods.CopyMemory(iidLLPidl, list, cb);
-			return iidLLPidl;
+			val = Allocate(cb);
+			NativeMethods.CopyMemory(val, list, cb);
+			return val;
 		}
 		
 		internal unsafe static bool IsEndOfList(nint item) {
@@ -218,12 +216,12 @@ namespace ShellNative {
 				return 0;
 			}
 			int size;
-			nint pidl1;
+			nint pItem;
 			size = charSize;
-			pidl1 = list;
-			while (!IsEndOfList(pidl1)) {
-				size = (size + ReadUInt16(pidl1));
-				pidl1 = NextItem(pidl1);
+			pItem = list;
+			while (!IsEndOfList(pItem)) {
+				size = (size + ReadUInt16(pItem));
+				pItem = NextItem(pItem);
 			}
 			return size;
 		}
