@@ -19,20 +19,19 @@ namespace ShellNative {
 				string s;
 				int size;
 				s = folder.GetItemText(item);
-				size = ((s.Length + 1) * 2);
+				size = ((s.Length + 1) * ShellMemory.charSize);
 				if ((pBuffer == System.IntPtr.Zero)) {
 					cBufferSize = ((uint)(size));
 					return 1;
 				}
 				if ((((cFlags & ColumnQueryFlags.StrictBufferSize) 
 							!= 0) 
-							&& (size > ((long)(cBufferSize))))) {
+							&& (size > cBufferSize))) {
 					cBufferSize = ((uint)(size));
 					return NativeMethods.E_INSUFFICIENT_BUFFER;
 				}
-				int rtn;
-				rtn = NativeMethods.CopyStringToBuffer(s, pBuffer, cBufferSize);
-				if ((size < ((long)(cBufferSize)))) {
+				NativeMethods.CopyStringToBuffer(s, pBuffer, cBufferSize);
+				if ((size < cBufferSize)) {
 					cBufferSize = ((uint)(size));
 				}
 				return 0;

@@ -31,7 +31,7 @@ namespace ShellNative {
 		internal void AddItem(ShellMenuItem item) {
 			item.commandId = this.nextId;
 			this.nextId = (this.nextId + 1);
-			int i = this.items.Add(item);
+			this.items.Add(item);
 		}
 		
 		internal ShellMenuItem FindItemByMenuHandle(IntPtr subMenu) {

@@ -72,17 +72,16 @@ namespace LogicNP.EZNamespaceExtensions {
 			System.Collections.ArrayList lItems;
 			lItems = new System.Collections.ArrayList();
 			foreach (object lPage in pages) {
-				IntPtr lIE = IntPtr.Zero;
+				IntPtr lHandle = IntPtr.Zero;
 				try {
-					object l = lPage is IntPtr ? lPage : new IntPtr(Convert.ToInt64(lPage));
-					lIE = (IntPtr)l;
+					lHandle = lPage is IntPtr ? (IntPtr)lPage : new IntPtr(Convert.ToInt64(lPage));
 				}
 				catch {
-					lIE = IntPtr.Zero;
+					lHandle = IntPtr.Zero;
 				}
 				
-				if (lIE != IntPtr.Zero)
-					lItems.Add(lIE);
+				if (lHandle != IntPtr.Zero)
+					lItems.Add(lHandle);
 			}
 			return (IntPtr[])lItems.ToArray(typeof(IntPtr));
 		}
