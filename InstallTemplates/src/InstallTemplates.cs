@@ -311,7 +311,6 @@ namespace InstallTemplates
 			{
 				return false;
 			}
-			bool result = false;
 			try
 			{
 				string[] values = lKey.GetValueNames();
@@ -346,7 +345,7 @@ namespace InstallTemplates
 			{
 				lKey.Close();
 			}
-			return result;
+			return false;
 		}
 
 		/// <summary>
