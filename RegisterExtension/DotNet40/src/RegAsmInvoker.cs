@@ -239,9 +239,9 @@ namespace RegisterExtension
                     return;
                 }
 
-                foreach (string re in files)
+                foreach (string file in files)
                 {
-                    string assembly = re;
+                    string assembly = file;
 
                     Console.WriteLine("\nProcessing file : " + assembly);
 
