@@ -13,8 +13,8 @@ namespace ShellNative {
 		
 		internal ArrayList items = new ArrayList();
 		
-		internal ShellMenuItem FindItemByIndex(int id) {
-			return this.FindItemById((id + idOffset));
+		internal ShellMenuItem FindItemByIndex(int index) {
+			return this.FindItemById((index + idOffset));
 		}
 		
 		internal ShellMenuItem FindItemById(int id) {
